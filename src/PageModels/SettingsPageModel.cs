@@ -1,0 +1,6 @@
+namespace OrganicFollowers.PageModels
+{
+    public class SettingsPageModel : BasePageModel
+    {
+    }
+}
