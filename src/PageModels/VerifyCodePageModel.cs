@@ -120,7 +120,7 @@ namespace OrganicFollowers.PageModels
 
         }
 
-        public byte[] ReadToEnd(Stream stream)
+        public static byte[] ReadToEnd(Stream stream)
         {
             long originalPosition = 0;
             if (stream.CanSeek)

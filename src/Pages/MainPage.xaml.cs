@@ -4,7 +4,6 @@
  */
 using MarcTron.Plugin;
 using OrganicFollowers.Plugins;
-using OrganicFollowers.Plugins.CustomDialog;
 using OrganicFollowers.Plugins.Database.Operations;
 using OrganicFollowers.Plugins.MultiLanguage.Localize;
 using System;

@@ -18,8 +18,8 @@ namespace OrganicFollowers.Pages
             // the XAML is loaded.
             InitializeComponent();
 
-            //showing close ads
-            ButtonCloseAds.IsVisible = !AppSettings.IsShowAds;
+            //showing close ads while ads show
+            ButtonCloseAds.IsVisible = AppSettings.IsShowAds;
 
             BindingContext = new ProfilePageModel(Navigation);
         }

@@ -1,0 +1,7 @@
+namespace OrganicFollowers.Pages.SubPages
+{
+    public class WhiteListModel
+    {
+        public string UserName { get; set; }
+    }
+}
