@@ -120,6 +120,7 @@ namespace OrganicFollowers.PageModels
                 var userFollowingCount = userFollowing.Value.Count;
                 foreach (InstaUserShort item in userFollowing.Value.RandomizeCollection(userFollowingCount))
                 {
+                    if (AppSettings.WhiteList.ToList().Contains(item.UserName)) continue;
                     UserList.Add(item);
                     UnFollowLoad = $"0/{UserList.Count}";
                 }
