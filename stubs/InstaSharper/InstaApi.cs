@@ -222,8 +222,9 @@ namespace InstaSharper.API
                 var account = accounts.FirstOrDefault(a => a.Pk == userId);
                 if (account == null || account == me)
                     return Fail<InstaFriendshipStatus>(account == null ? $"No account with pk {userId}" : "An account can't follow itself");
-                me.Following.Remove(userId);
-                if (follow)
+                if (!follow)
+                    me.Following.Remove(userId);
+                else if (!me.Following.Contains(userId))
                     me.Following.Add(userId);
                 Save(accounts);
                 return Succeed(new InstaFriendshipStatus { Following = follow, FollowedBy = account.Following.Contains(me.Pk) });
