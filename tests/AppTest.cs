@@ -33,6 +33,13 @@ namespace Tests
 
         protected string Do(params string[] commands) => commands.Select(Phone.Do).ToList().Last();
 
+        // Lets the app work until the busy overlay is off, ten seconds at most.
+        protected void Finish()
+        {
+            for (var i = 0; i < 100 && Phone.Screen().Contains("(busy)"); i++)
+                Phone.Do("wait 0.1");
+        }
+
         protected string SignIn(string user) => Do($"type User name {user}", $"type Password {user}-pass", "tap Login");
 
         protected JsonNode Account(string user) =>

@@ -10,7 +10,8 @@ namespace Tests
         public void FollowsTheFollowersOfAnAccount()
         {
             SignIn("erin");
-            Do("tab Follow", "type User name or #hashtag alice", "tap Search", "wait 0.5");
+            Do("tab Follow", "type User name or #hashtag alice", "tap Search");
+            Finish();
 
             Assert.Equal(new long[] { 2, 4 }, Following("erin"));
             Assert.Equal("2/2", Model<FollowPageModel>().FollowLoad);
@@ -20,7 +21,8 @@ namespace Tests
         public void FollowsEachOwnerOfAHashtagsPostsOnce()
         {
             SignIn("erin");
-            Do("tab Follow", "type User name or #hashtag #sea", "tap Search", "wait 0.5");
+            Do("tab Follow", "type User name or #hashtag #sea", "tap Search");
+            Finish();
 
             Assert.Equal(new long[] { 2, 3 }, Following("erin"));
             Assert.Equal("2/2", Model<FollowPageModel>().FollowLoad);
@@ -41,7 +43,8 @@ namespace Tests
         public void LikesEachPostOfAHashtag()
         {
             SignIn("erin");
-            Do("tab Like", "type Hashtag #sea", "tap Search", "wait 0.5");
+            Do("tab Like", "type Hashtag #sea", "tap Search");
+            Finish();
 
             var likes = Account("bob")["media"].AsArray().Concat(Account("carol")["media"].AsArray()).Select(m => m["likes"].ToJsonString());
             Assert.Equal(new[] { "[3,5]", "[5]", "[5]" }, likes);

@@ -21,7 +21,8 @@ namespace Tests
         {
             SignIn("alice");
             AppSettings.WhiteList = ",dave";
-            Do("tab Unfollow", "tap Unfollow", "wait 0.5");
+            Do("tab Unfollow", "tap Unfollow");
+            Finish();
 
             Assert.Equal(new long[] { 4 }, Following("alice"));
             Assert.Equal("2/2", Model<UnFollowPageModel>().UnFollowLoad);
@@ -41,7 +42,7 @@ namespace Tests
         public void UserListShowsTheFollowedAccountsThatFollowBack()
         {
             SignIn("alice");
-            Assert.EndsWith("row:\nbob\nrow:\ndave\n", Do("tab Unfollow", "tap User list", "wait 0.5"));
+            Assert.EndsWith("row:\nbob\nrow:\ndave\n", Do("tab Unfollow", "tap User list"));
         }
     }
 }
