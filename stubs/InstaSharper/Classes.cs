@@ -33,12 +33,10 @@ namespace InstaSharper.Classes
 
     public class PaginationParameters
     {
-        public int MaximumPagesToLoad { get; private set; }
-
+        // The accounts file is read whole, so the stand-in loads every page whatever is asked.
         public static PaginationParameters Empty => new PaginationParameters();
 
-        public static PaginationParameters MaxPagesToLoad(int maxPagesToLoad) =>
-            new PaginationParameters { MaximumPagesToLoad = maxPagesToLoad };
+        public static PaginationParameters MaxPagesToLoad(int maxPagesToLoad) => new PaginationParameters();
     }
 
     public enum InstaLoginResult
