@@ -39,10 +39,10 @@ namespace Tests
         }
 
         [Fact]
-        public void UserListShowsTheFollowedAccountsThatFollowBack()
+        public void UserListShowsTheFollowedAccountsThatDoNotFollowBack()
         {
             SignIn("alice");
-            Assert.EndsWith("row:\nbob\nrow:\ndave\n", Do("tab Unfollow", "tap User list"));
+            Assert.EndsWith("Don't stop following these users\nrow:\ncarol\n", Do("tab Unfollow", "tap User list"));
         }
     }
 }

@@ -84,6 +84,7 @@ namespace OrganicFollowers.PageModels
             if (AppSettings.IsShowAds)
             {
                 MarcTron.Plugin.CrossMTAdmob.Current.LoadInterstitial(AppConstants.InterstitialAdId);
+                MarcTron.Plugin.CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnInterstitialLoaded;
                 MarcTron.Plugin.CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded;
             }
 

@@ -45,6 +45,7 @@ namespace OrganicFollowers.PageModels
             get => AppSettings.UnFollowDelay;
             set
             {
+                AppSettings.UnFollowDelay = value;
                 SetPropertyValue(ref _unFollowDelay, value);
             }
         }
@@ -107,6 +108,7 @@ namespace OrganicFollowers.PageModels
             if (AppSettings.IsShowAds)
             {
                 MarcTron.Plugin.CrossMTAdmob.Current.LoadInterstitial(AppConstants.InterstitialAdId);
+                MarcTron.Plugin.CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnInterstitialLoaded;
                 MarcTron.Plugin.CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded;
             }
 
@@ -142,8 +144,9 @@ namespace OrganicFollowers.PageModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await Application.Current.MainPage.DisplayAlert(AppResources.Warning, ex.Message, AppResources.Ok);
             }
 
             IsBusy = false;
@@ -158,6 +161,7 @@ namespace OrganicFollowers.PageModels
             if (AppSettings.IsShowAds)
             {
                 MarcTron.Plugin.CrossMTAdmob.Current.LoadInterstitial(AppConstants.InterstitialAdId);
+                MarcTron.Plugin.CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnInterstitialLoaded;
                 MarcTron.Plugin.CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded;
             }
 
@@ -172,8 +176,9 @@ namespace OrganicFollowers.PageModels
                 var userFollowingCount = userFollowing.Value.Count;
                 foreach (InstaUserShort item in (List<InstaUserShort>)userFollowing.Value)
                 {
+                    if (!IsBusy) break;
                     var user = await App.InstaApi.GetUserAsync(item.UserName);
-                    if (user.Value.FriendshipStatus.FollowedBy)
+                    if (!user.Value.FriendshipStatus.FollowedBy)
                     {
                         users.Add(new UserListModel()
                         {
@@ -181,14 +186,15 @@ namespace OrganicFollowers.PageModels
                             ProfilePicUrl = item.ProfilePicture,
                         });
 
-                        UnFollowLoad = $"0/{UserList.Count}";
+                        UnFollowLoad = $"0/{users.Count}";
                     }
                 }
 
                 Application.Current.MainPage = new UserListPage(users);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await Application.Current.MainPage.DisplayAlert(AppResources.Warning, ex.Message, AppResources.Ok);
             }
 
             IsBusy = false;
