@@ -119,8 +119,7 @@ namespace OrganicFollowers.PageModels
             try
             {
                 var userFollowing = await App.InstaApi.GetUserFollowingAsync(AppSettings.UserName, PaginationParameters.Empty, "");
-                var userFollowingCount = userFollowing.Value.Count;
-                foreach (InstaUserShort item in userFollowing.Value.RandomizeCollection(userFollowingCount))
+                foreach (InstaUserShort item in userFollowing.Value.RandomizeCollection(userFollowing.Value.Count))
                 {
                     if (AppSettings.WhiteList.ToList().Contains(item.UserName)) continue;
                     UserList.Add(item);
@@ -173,8 +172,7 @@ namespace OrganicFollowers.PageModels
             try
             {
                 var userFollowing = await App.InstaApi.GetUserFollowingAsync(AppSettings.UserName, PaginationParameters.Empty, "");
-                var userFollowingCount = userFollowing.Value.Count;
-                foreach (InstaUserShort item in (List<InstaUserShort>)userFollowing.Value)
+                foreach (InstaUserShort item in userFollowing.Value)
                 {
                     if (!IsBusy) break;
                     var user = await App.InstaApi.GetUserAsync(item.UserName);
