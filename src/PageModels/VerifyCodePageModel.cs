@@ -70,7 +70,7 @@ namespace OrganicFollowers.PageModels
                 if (App.IsTwoFactorRequired)
                 {
                     var result = await App.InstaApi.TwoFactorLoginAsync(VerifyCode);
-                    if (result.Value != InstaSharper.Classes.InstaLoginTwoFactorResult.Success)
+                    if (result.Value != InstaLoginTwoFactorResult.Success)
                     {
                         await Application.Current.MainPage.DisplayAlert(AppResources.Warning, result.Info.Message, AppResources.Ok);
                     }

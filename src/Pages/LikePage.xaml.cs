@@ -3,8 +3,6 @@
  */
 using OrganicFollowers.PageModels;
 
-using System.Runtime.CompilerServices;
-
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
